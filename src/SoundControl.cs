@@ -39,6 +39,7 @@ public class SoundControl : MonoBehaviour
             else if (_sourceclass == "S2")
             {
                 audioSource.clip = s2Clip[Random.Range(0, s2Clip.Length)];
+                audioSource.Play();
             }
             else if (_sourceclass == "BL")
             {

@@ -60,6 +60,7 @@ public class dataObject : MonoBehaviour
     {
         alldetsLoaded = dataLoader.GetComponent<DataGenerator>().detsLoaded;
         if (alldetsLoaded && !initPosition) { ArrangeObject(true); initPosition = true; }
+        TestMouseClick();
         if (triggered) {
             moveBranches();
             DrawBranchLines();

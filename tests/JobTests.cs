@@ -48,4 +48,27 @@ public class JobTests
         Assert.False(Example.Find("Loading").activeSelf);
         Assert.True(Example.Find("ClassSound").activeSelf);
     }
+
+    [Fact]
+    public void J5_TheClassOfTheOpenedObjectPlays()
+    {
+        Loaded();
+        Example.Command("touch DetID103 LeftHand");
+        Example.Command("press interact LeftHand");
+        Engine.Run(0.04f);
+        AudioSource sound = Get<AudioSource>("ClassSound");
+        Assert.Equal("s2", sound.clip.name);
+        Assert.True(sound.isPlaying);
+    }
+
+    [Fact]
+    public void J12_AClickPlaysTheClassOfTheObjectStraightAhead()
+    {
+        Loaded();
+        Example.Command("click 960 540");
+        Engine.Run(0.04f);
+        AudioSource sound = Get<AudioSource>("ClassSound");
+        Assert.Equal("s1", sound.clip?.name);
+        Assert.True(sound.isPlaying);
+    }
 }
