@@ -250,7 +250,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, WorldSpace }
+    public enum RenderMode { WorldSpace }
     public class Canvas : Component { public RenderMode renderMode; public Camera worldCamera; }
 
     public static class Resources
