@@ -28,7 +28,6 @@ namespace UnityEngine
             routines.Clear();
             physics = null;
             frame = 0;
-            Time.time = 0;
             Input.axes.Clear();
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         }
@@ -43,8 +42,6 @@ namespace UnityEngine
         static void Frame()
         {
             frame++;
-            Time.time = frame * step;
-            Time.deltaTime = step;
             Debug.frameLines = new List<string>();
             List<MonoBehaviour> scripts = objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<MonoBehaviour>().ToList();
             Routine[] waiting = routines.ToArray();
@@ -121,8 +118,8 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time { get; internal set; }
-        public static float deltaTime { get; internal set; }
+        public static float time => Engine.frame * Engine.step;
+        public static float deltaTime => Engine.step;
     }
 
     public static class Input

@@ -242,7 +242,7 @@ namespace UnityEngine
                     float along = Vector3.Dot(toCentre, ray.direction), r = c.radius * o.transform.scale;
                     float inside = r * r - (Vector3.Dot(toCentre, toCentre) - along * along);
                     if (inside < 0) { continue; }
-                    float t = along - Mathf.Sqrt(inside) >= 0 ? along - Mathf.Sqrt(inside) : along + Mathf.Sqrt(inside);
+                    float root = Mathf.Sqrt(inside), t = along - root >= 0 ? along - root : along + root;
                     if (t >= 0 && t < nearest) { nearest = t; hitInfo.transform = o.transform; }
                 }
             }
