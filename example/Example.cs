@@ -139,6 +139,7 @@ public static class Example
         switch (w[0])
         {
             case "wait": Engine.Run(float.Parse(w[1])); break;
+            case "frame": Engine.frameTime = float.Parse(w[1]); break;
             case "touch":
                 contacts.Add((Find(w[1]), Find(w[2]).GetComponent<Collider>()));
                 contacts[^1].obj.SendMessage("OnTriggerEnter", contacts[^1].hand);

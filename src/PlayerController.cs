@@ -18,8 +18,8 @@ public class PlayerController : MonoBehaviour
     {
         float xMov = Input.GetAxis("Horizontal") * walkSpeed;
         float zMov = Input.GetAxis("Vertical") * walkSpeed;
-        xMov *= Time.deltaTime;
-        zMov *= Time.deltaTime;
+        xMov *= Time.fixedDeltaTime;
+        zMov *= Time.fixedDeltaTime;
 
         moveDirection = new Vector3(xMov, 0f, zMov);
     }

@@ -19,8 +19,8 @@ public class camMouseLook : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        md = new Vector2(Input.GetAxisRaw("Mouse X"), Input.GetAxisRaw("Mouse Y"));
-        md = Vector2.Scale(md, new Vector2(sensitivity * smoothing, sensitivity * smoothing));
+        Vector2 delta = new Vector2(Input.GetAxisRaw("Mouse X"), Input.GetAxisRaw("Mouse Y"));
+        md += Vector2.Scale(delta, new Vector2(sensitivity * smoothing, sensitivity * smoothing));
     }
 
     void FixedUpdate()
@@ -31,5 +31,6 @@ public class camMouseLook : MonoBehaviour
 
         transform.localRotation = Quaternion.AngleAxis(-mouseLook.y, Vector3.right);
         character.transform.localRotation = Quaternion.AngleAxis(mouseLook.x, character.transform.up);
+        md = Vector2.zero;
      }
 }

@@ -34,6 +34,7 @@ public class dataObject : MonoBehaviour
     private Dictionary<string, Vector3> pars = new Dictionary<string, Vector3>();
     GameObject valueContainer;
     LineRenderer lrChild = new LineRenderer();
+    Material lineMaterial;
     ParticleSystem ps;
     GameObject dataLoader;
     GameObject dataParent;
@@ -125,7 +126,7 @@ public class dataObject : MonoBehaviour
         // Else set it to a fixed distance. Change here if initial arranagement should look different.
         else { rdist = 10; }
 
-        transform.localPosition = sphericalPos(rdist, theta, phi);
+        transform.localPosition = sphericalPos(rdist, phi, theta);
         //Set collider so that mouse clicking works properly
         gameObject.GetComponent<SphereCollider>().radius = 0.8f * f;
         transform.localScale = new Vector3(f, f, f);
@@ -163,8 +164,8 @@ public class dataObject : MonoBehaviour
         Color cStart = new Color((float)255/255, (float)191/255, (float)102/255, 1);
         Color cEnd   = new Color((float)8/255, (float)197/255, (float)209/255, 1);
  
-        float cInt = mapVal(pars["hardness"].x, 0f, 3f, 0f, 1f);
-        main.startColor = Color.Lerp(cStart, cEnd, 1f*pars["hardness"].x);
+        float cInt = mapVal(pars["hardness"].x, -1f, 1f, 0f, 1f);
+        main.startColor = Color.Lerp(cStart, cEnd, cInt);
         //No. Particles: fluxTot, 0.001f-100f, 1-5
         e.rateOverTime = mapVal(fluxTot, 0.001f, 100f, 1, 5, true);
         //Noise: Spectral Shape
@@ -221,7 +222,7 @@ public class dataObject : MonoBehaviour
                 nr = mapVal(pars[key].x, -1f, 1f, 1f, 3f, true);
 
                 float fin = mapVal(pars[key].x, -1f, 1f, 0.5f, 1f, true);
-                childText.text = "Light Hardness\n" + nr.ToString("0.0");
+                childText.text = "Light Hardness\n" + (pars[key].x).ToString("0.0");
             }
             else if (key == "nhgal")
             {
@@ -277,7 +278,8 @@ public class dataObject : MonoBehaviour
             if (child.name != "infoCanvas")
             {
                 lrChild = child.gameObject.GetComponent<LineRenderer>();
-                lrChild.material = new Material(Shader.Find("Sprites/Default"));
+                if (lineMaterial == null) { lineMaterial = new Material(Shader.Find("Sprites/Default")); }
+                lrChild.material = lineMaterial;
                 lrChild.widthMultiplier = 0.001f;
                 lrChild.positionCount = 2;
                 lrChild.SetPosition(0, transform.position);
@@ -302,6 +304,7 @@ public class dataObject : MonoBehaviour
                 float dist2;
 
                 if (key == "coords") { dist1 = 1.29f; dist2 = 1.31f; }
+                else if (key == "hardness") { dist1 = mapVal(pars[key].y, -1f, 1f, 1f, 3f, true); dist2 = mapVal(pars[key].z, -1f, 1f, 1f, 3f, true); }
                 else
                 {
                     float dist0 = mapVal(pars[key].x, 0.001f, 100f, 1f, 5f, true);

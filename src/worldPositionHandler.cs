@@ -47,6 +47,8 @@ public class worldPositionHandler : MonoBehaviour {
                 Data.GetComponent<TriggerController>().triggeredObject = null;
                 movePositionHandler();
             }
+        } else {
+            initDistance();
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop (UnityEngine): the scene's objects, frames of a fixed time step, the scripts' messages
+// Stand-in for Unity's player loop (UnityEngine): the scene's objects, frames and fixed time steps, the scripts' messages
 // called by name, coroutines, Time, Input and the console. Engine itself is the stand-in's own: the example and the
 // tests build a scene, then Run it. Written from the callers; not Unity's code.
 using System;
@@ -13,11 +13,14 @@ namespace UnityEngine
     public static class Engine
     {
         public const float step = 0.02f;
+        // The time a frame takes: a frame runs the fixed steps that fall due in it, none, one or several.
+        public static float frameTime = step;
         public static readonly List<GameObject> objects = new List<GameObject>();
         // The physics' part of a frame, before FixedUpdate: the example sends its trigger contacts here.
         public static Action physics;
         internal static readonly List<Routine> routines = new List<Routine>();
         internal static int frame;
+        internal static double time, fixedTime;
 
         internal class Routine { public IEnumerator routine; public float until; }
 
@@ -28,30 +31,35 @@ namespace UnityEngine
             routines.Clear();
             physics = null;
             frame = 0;
+            time = fixedTime = 0;
+            frameTime = step;
             Input.axes.Clear();
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         }
 
         public static void Run(float seconds)
         {
-            for (int n = (int)Math.Round(seconds / step); n > 0; n--) { Frame(); }
+            for (int n = (int)Math.Round(seconds / frameTime); n > 0; n--) { Frame(); }
             Debug.Flush();
         }
 
-        // Objects made during a frame join from the next: Awake and Start, then FixedUpdate and Update, then coroutines.
+        // Objects made during a frame join from the next: Awake and Start, then each fixed step's physics and FixedUpdate,
+        // then Update, then coroutines.
         static void Frame()
         {
             frame++;
+            time += frameTime;
             Debug.frameLines = new List<string>();
             List<MonoBehaviour> scripts = objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<MonoBehaviour>().ToList();
             Routine[] waiting = routines.ToArray();
             foreach (MonoBehaviour s in scripts.Where(s => !s.awoken)) { s.awoken = true; Call(s, "Awake"); }
             foreach (MonoBehaviour s in scripts.Where(s => !s.started)) { s.started = true; Call(s, "Start"); }
-            physics?.Invoke();
-            foreach (string message in new[] { "FixedUpdate", "Update" })
+            for (; fixedTime + step <= time; fixedTime += step)
             {
-                foreach (MonoBehaviour s in scripts.Where(s => s.gameObject.activeInHierarchy)) { Call(s, message); }
+                physics?.Invoke();
+                foreach (MonoBehaviour s in scripts.Where(s => s.gameObject.activeInHierarchy)) { Call(s, "FixedUpdate"); }
             }
+            foreach (MonoBehaviour s in scripts.Where(s => s.gameObject.activeInHierarchy)) { Call(s, "Update"); }
             foreach (Routine r in waiting.Where(r => Time.time >= r.until && routines.Contains(r))) { Step(r); }
             Debug.EndFrame();
         }
@@ -118,8 +126,9 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time => Engine.frame * Engine.step;
-        public static float deltaTime => Engine.step;
+        public static float time => (float)Engine.time;
+        public static float deltaTime => Engine.frameTime;
+        public static float fixedDeltaTime => Engine.step;
     }
 
     public static class Input
@@ -127,7 +136,8 @@ namespace UnityEngine
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static int clickFrame = -1;
         public static Vector3 mousePosition { get; private set; }
-        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float value) ? value : 0;
+        // A mouse axis is the mouse's move in a frame; its value is held as the move in one fixed step's time.
+        public static float GetAxis(string axisName) => (axes.TryGetValue(axisName, out float value) ? value : 0) * (axisName.StartsWith("Mouse") ? Engine.frameTime / Engine.step : 1);
         public static float GetAxisRaw(string axisName) => GetAxis(axisName);
         public static bool GetMouseButtonDown(int button) => button == 0 && clickFrame == Engine.frame;
 

@@ -95,7 +95,7 @@ public class JobTests
         Assert.True(ps.emission.enabled && ps.noise.enabled);
         Assert.Equal(1 + (0.8f - 0.001f) * 4 / 99.999f, ps.emission.rateOverTime, 4);
         Assert.Equal(0.5f * 0.4f / 1.8f, ps.noise.strength, 4);
-        Assert.Equal(1 + (8f / 255 - 1) * 0.25f, ps.main.startColor.r, 4); // hardness 0.25: a quarter from orange to cyan
+        Assert.Equal(1 + (8f / 255 - 1) * 0.625f, ps.main.startColor.r, 4); // hardness 0.25 of -1..1: five eighths from orange to cyan
     }
 
     [Fact]
@@ -146,10 +146,12 @@ public class JobTests
         Transform[] branches = Children("DetID103");
         Assert.Equal(new[] { "sclass", "coords", "nhgal", "obsflux", "hardness" }, branches.Select(b => b.name));
         Assert.Equal(new[] { "Class\nSpiral Galaxy \nType 2", "Coordinates\nRA: 120.7, DEC: 33.1", "Absorption\n0.050 E+22\nAtome pro cm2",
-                             "Intensity\n1.10 E-12\nerg/cm2/s", "Light Hardness\n2.2" }, branches.Select(Text));
+                             "Intensity\n1.10 E-12\nerg/cm2/s", "Light Hardness\n0.2" }, branches.Select(Text));
         Vector3 before = branches[4].localPosition;
+        Material line = branches[4].GetComponent<LineRenderer>().material;
         Engine.Run(0.1f);
         Assert.NotEqual(before, branches[4].localPosition);
+        Assert.Same(line, branches[4].GetComponent<LineRenderer>().material); // one material, not a new one every frame
         Assert.Equal(branches[4].position.ToString(), branches[4].GetComponent<LineRenderer>().GetPosition(1).ToString());
         Assert.False(Example.Find("TextInfo").activeSelf);
     }
@@ -247,11 +249,14 @@ public class JobTests
     public void J8_BothGripsZoomTheWorldAlongTheCameraForward()
     {
         Loaded();
+        Example.Command("hand LeftHand -0.6 -0.2 0.3"); // the hands 0.8 apart before the grips: the start is 0.8
+        Engine.Run(0.02f);
         Example.Command("touch DetID103 LeftHand");
         Example.Command("press grip LeftHand");
         Example.Command("press grip RightHand");
         Engine.Run(0.02f);
-        Example.Command("hand LeftHand -0.6 -0.2 0.3"); // the hands' distance from 0.4 to 0.8
+        Assert.Equal(Vector3.zero.ToString(), Position("Data").ToString());
+        Example.Command("hand LeftHand -1.4 -0.2 0.3"); // the hands' distance from 0.8 to 1.6
         Engine.Run(0.02f);
         Assert.Equal(new Vector3(0, 0, 1).ToString(), Position("Data").ToString());
         Assert.Null(Get<TriggerController>("Data").triggeredObject);
@@ -296,6 +301,9 @@ public class JobTests
         Engine.Run(1);
         Assert.InRange(Position("Player").x, 9.7f, 10.01f);
         Assert.Equal(0f, Position("Player").z, 4);
+        Example.Command("frame 0.005"); // the same speed at 200 frames a second
+        Engine.Run(1);
+        Assert.InRange(Position("Player").x, 19.7f, 20.01f);
     }
 
     [Fact]
@@ -310,6 +318,12 @@ public class JobTests
         Engine.Run(0.1f);
         Assert.Equal("(0.50, 0.00, 0.87)", Example.Find("Player").transform.forward.ToString());
         Assert.Equal(Mathf.Sin(10 * Mathf.Deg2Rad), Example.Find("Camera").transform.forward.y, 4);
+        Example.Command("frame 0.005"); // the same move of the mouse at 200 frames a second turns as far
+        Example.Command("axis Mouse X 30");
+        Engine.Run(0.02f);
+        Example.Command("axis Mouse X 0");
+        Engine.Run(0.1f);
+        Assert.Equal("(0.87, 0.00, 0.50)", Example.Find("Player").transform.forward.ToString());
     }
 
     [Fact]
