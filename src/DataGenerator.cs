@@ -82,8 +82,8 @@ public class DataGenerator : MonoBehaviour
                 float.TryParse(cRow2[7], out det.fluxSoft);
                 float.TryParse(cRow2[8], out det.fluxHard);
             }
-              det.obsflux = flux * 1000000000000f;
-              det.nhgal = nh / 10000000000000000000000f;
+              det.obsflux = flux * 1e12f;
+              det.nhgal = nh / 1e22f;
               
               dets.Add(det);
         }
@@ -129,7 +129,7 @@ public class DataGenerator : MonoBehaviour
 
             cc.a = Mathf.Max(0.1f, det.confidence);
 
-            GameObject cDO = Instantiate(dataPrefab, new Vector3(0, 0, 0), Quaternion.identity);
+            GameObject cDO = Instantiate(dataPrefab, Vector3.zero, Quaternion.identity);
             cDO.transform.parent = dataHolder.transform;
             cDO.transform.name = "DetID" + det.det_id;
             cDO.GetComponent<dataObject>().AssignDetection(det,cDO.GetComponent<ParticleSystem>());

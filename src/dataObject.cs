@@ -141,12 +141,7 @@ public class dataObject : MonoBehaviour
     //Create vector3 for Object position from distance, theta and phi
     public Vector3 sphericalPos(float _r, float _theta, float _phi)
     {
-        float r     = _r;
-        float theta = _theta;
-        float phi   = _phi;
-
-        Vector3 pos = new Vector3(r * Mathf.Sin(theta) * Mathf.Cos(phi), r * Mathf.Sin(theta) * Mathf.Sin(phi), r * Mathf.Cos(theta));
-        return pos;
+        return new Vector3(_r * Mathf.Sin(_theta) * Mathf.Cos(_phi), _r * Mathf.Sin(_theta) * Mathf.Sin(_phi), _r * Mathf.Cos(_theta));
     }
 
 //Set particles according to emission, flux etc.
@@ -200,12 +195,10 @@ public class dataObject : MonoBehaviour
        
             Canvas childCanv = child2.GetComponent<Canvas>();
             childCanv.renderMode = RenderMode.WorldSpace;
-            childCanv.worldCamera = cam.GetComponent<Camera>();
+            childCanv.worldCamera = cam;
 
-            GameObject child3 = new GameObject(key)
-            {
-                transform = { parent = child2.transform }
-            };
+            GameObject child3 = new GameObject(key);
+            child3.transform.parent = child2.transform;
             child3.AddComponent<RectTransform>();
             child3.GetComponent<RectTransform>().localPosition = new Vector3(0f, 0.1f, 0f);
             child3.GetComponent<RectTransform>().localScale = new Vector3(1.0f, 1.0f, 1.0f);
@@ -220,8 +213,6 @@ public class dataObject : MonoBehaviour
                 ptheta = 0;
                 pphi = 0;
                 nr = mapVal(pars[key].x, -1f, 1f, 1f, 3f, true);
-
-                float fin = mapVal(pars[key].x, -1f, 1f, 0.5f, 1f, true);
                 childText.text = "Light Hardness\n" + (pars[key].x).ToString("0.0");
             }
             else if (key == "nhgal")
@@ -230,8 +221,6 @@ public class dataObject : MonoBehaviour
                 pphi = 90;
                 nr = mapVal(pars[key].x, 0.001f, 100f, 1f, 5f, true);
                 childText.text = "Absorption\n" + (pars["nhgal"].x).ToString("0.000") + " E+22" + "\nAtome pro cm2";
-
-                float fin = mapVal(pars[key].x, 0.001f, 100f, 0.5f, 1f, true);
             }
             else if (key == "obsflux")
             {
@@ -239,8 +228,6 @@ public class dataObject : MonoBehaviour
                 pphi = 180;
                 nr = mapVal(pars[key].x, 0.001f, 100f, 1f, 3f, true);
                 childText.text = "Intensity\n" + (pars["obsflux"].x).ToString("0.00") +" E-12" + "\nerg/cm2/s";
-                
-                float fin = mapVal(pars[key].x, 0.001f, 100f, 0.5f, 1f, true);
             }
             else if (key == "sclass")
             {
@@ -294,10 +281,7 @@ public class dataObject : MonoBehaviour
         {
             if (child.name != "infoCanvas")
             {
-                Transform cBranch = child.gameObject.GetComponent<Transform>();
-
-                Vector3 dir = cBranch.localPosition.normalized;
-                float dist = cBranch.localPosition.magnitude;
+                Vector3 dir = child.localPosition.normalized;
                 string key = child.name;
 
                 float dist1;
@@ -307,13 +291,12 @@ public class dataObject : MonoBehaviour
                 else if (key == "hardness") { dist1 = mapVal(pars[key].y, -1f, 1f, 1f, 3f, true); dist2 = mapVal(pars[key].z, -1f, 1f, 1f, 3f, true); }
                 else
                 {
-                    float dist0 = mapVal(pars[key].x, 0.001f, 100f, 1f, 5f, true);
                     dist1 = mapVal(pars[key].y, 0.001f, 100f, 1f, 5f, true);
                     dist2 = mapVal(pars[key].z, 0.001f, 100f, 1f, 5f, true);
                 }
 
                 float dists = mapVal(Mathf.Sin(Time.time * Mathf.PI), -1, 1, dist1, dist2, true);
-                cBranch.localPosition = dists * dir;
+                child.localPosition = dists * dir;
             }
         }
     }
@@ -333,7 +316,7 @@ public class dataObject : MonoBehaviour
             if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out RaycastHit hit))
             {
                 Debug.Log("Detected Mouse Click on " + hit.transform.name);
-                if ((hit.transform.name == this.transform.name) && !GetComponent<dataObject>().GetTrigger())
+                if ((hit.transform.name == this.transform.name) && !GetTrigger())
                 {
                     GameObject.Find("ClassSound").GetComponent<SoundControl>().PlayClassExplanation(sourceclass);
                 }
@@ -348,17 +331,17 @@ public class dataObject : MonoBehaviour
     }
     public void showInfo()
     {
-        if (!GetComponent<dataObject>().GetTrigger())
+        if (!GetTrigger())
         {
-            GetComponent<dataObject>().AddBranches();
-            GetComponent<dataObject>().moveBranches();
-            GetComponent<dataObject>().DrawBranchLines();
-            GetComponent<dataObject>().SetTrigger(true);
+            AddBranches();
+            moveBranches();
+            DrawBranchLines();
+            SetTrigger(true);
         }
         else
         {
-            GetComponent<dataObject>().DestroyBranches();
-            GetComponent<dataObject>().SetTrigger(false);
+            DestroyBranches();
+            SetTrigger(false);
         }
     }
 

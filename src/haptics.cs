@@ -14,6 +14,6 @@ public class haptics : MonoBehaviour
     public void Pulse(float duration, float frequency, float amplitude, SteamVR_Input_Sources source) 
     {
         hapticAction.Execute(0, duration, frequency, amplitude, source);
-        print("Pulse " + source.ToString() );
+        print("Pulse " + source);
     }
 }
