@@ -1,4 +1,4 @@
-// One test a job of ../shared/JOBS.md, through the example's scene, then the rules and branches that the jobs rest on.
+// One test a job, through the example's scene, then the rules and branches that the jobs rest on.
 // The scene is static state: the tests run one at a time, each from an empty scene.
 using System;
 using System.IO;
@@ -40,7 +40,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J1_LoadsOneObjectARowUnderData()
+    public void LoadsOneObjectARowUnderData()
     {
         Build();
         Engine.Run(0.5f);
@@ -63,7 +63,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J1_ReadsTheDR6Layout()
+    public void ReadsTheDR6Layout()
     {
         Build("h\n7;4321;12.5;-3.25;CV;0.6;xgb\n", "h\n7;5000;2E+22;1.5;1.2;1.9;3E-12;2;1;1\n", true);
         Engine.Run(0.1f);
@@ -73,7 +73,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J1_UnknownClassIsBlack_AnUnparsedFieldStaysZero_AlphaIsAtLeastATenth()
+    public void UnknownClassIsBlack_AnUnparsedFieldStaysZero_AlphaIsAtLeastATenth()
     {
         Loaded();
         Color unknown = Get<MeshRenderer>("DetID109").material.color;
@@ -83,7 +83,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J2_EachObjectIsSizedPlacedAndDrawnFromItsDetection()
+    public void EachObjectIsSizedPlacedAndDrawnFromItsDetection()
     {
         Build();
         Engine.Run(0.5f);
@@ -99,7 +99,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J2_LoadedObjectsLieAtTheirClassDistance_TheParticleRateStopsAtFive()
+    public void LoadedObjectsLieAtTheirClassDistance_TheParticleRateStopsAtFive()
     {
         Loaded();
         Assert.InRange(Example.Find("DetID105").transform.localPosition.magnitude, 0.5f, 2f);
@@ -108,7 +108,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J3_ATouchedObjectIsTriggeredAndTheHandPulsesWhileInside()
+    public void ATouchedObjectIsTriggeredAndTheHandPulsesWhileInside()
     {
         Loaded();
         TriggerController trigger = Get<TriggerController>("Data");
@@ -123,7 +123,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J3_PulseFrequencyOfAFaintAndABrightObject_TheRightHandShowsTextAttract()
+    public void PulseFrequencyOfAFaintAndABrightObject_TheRightHandShowsTextAttract()
     {
         Loaded();
         TriggerController trigger = Get<TriggerController>("Data");
@@ -137,7 +137,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J4_LeftInteractOpensFiveBranchesWithTextsAndLines()
+    public void LeftInteractOpensFiveBranchesWithTextsAndLines()
     {
         Loaded();
         Example.Command("touch DetID103 LeftHand");
@@ -157,7 +157,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J4_AnUnknownClassReadsError_PressingAgainRemovesTheBranches()
+    public void AnUnknownClassReadsError_PressingAgainRemovesTheBranches()
     {
         Loaded();
         Example.Command("touch DetID109 LeftHand");
@@ -170,7 +170,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J5_TheClassOfTheOpenedObjectPlays()
+    public void TheClassOfTheOpenedObjectPlays()
     {
         Loaded();
         Example.Command("touch DetID103 LeftHand");
@@ -182,7 +182,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J5_AnUnknownClassPlaysNan_NothingNewStartsWhileTheClassOrIntroSoundPlays()
+    public void AnUnknownClassPlaysNan_NothingNewStartsWhileTheClassOrIntroSoundPlays()
     {
         Loaded();
         SoundControl control = Get<SoundControl>("ClassSound");
@@ -201,7 +201,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J6_RightInteractPullsTheTouchedClassTogether()
+    public void RightInteractPullsTheTouchedClassTogether()
     {
         Loaded();
         Example.Find("DetID102").transform.position = new Vector3(0, 0, 3);
@@ -214,7 +214,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J6_OtherClassesWithinFiveArePushedAway_FartherOnesStay()
+    public void OtherClassesWithinFiveArePushedAway_FartherOnesStay()
     {
         Loaded();
         Example.Find("DetID102").transform.position = new Vector3(0, 0, 20);
@@ -227,7 +227,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J7_ResetReplacesEveryObjectAndEndsInfoAndAttraction()
+    public void ResetReplacesEveryObjectAndEndsInfoAndAttraction()
     {
         Loaded();
         Example.Command("touch DetID105 LeftHand");
@@ -246,7 +246,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J8_BothGripsZoomTheWorldAlongTheCameraForward()
+    public void BothGripsZoomTheWorldAlongTheCameraForward()
     {
         Loaded();
         Example.Command("hand LeftHand -0.6 -0.2 0.3"); // the hands 0.8 apart before the grips: the start is 0.8
@@ -263,7 +263,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J8_OneGripAloneMovesNothingAndTakesTheDistanceAsTheNewStart()
+    public void OneGripAloneMovesNothingAndTakesTheDistanceAsTheNewStart()
     {
         Loaded();
         Example.Command("press grip LeftHand");
@@ -276,7 +276,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J9_InfoButtonsToggleTheClassAndProbabilityPanels()
+    public void InfoButtonsToggleTheClassAndProbabilityPanels()
     {
         Build();
         Example.Command("press info LeftHand");
@@ -291,7 +291,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J10_TheAxesWalkThePlayerAlongItsOwnAxes()
+    public void TheAxesWalkThePlayerAlongItsOwnAxes()
     {
         Build();
         Example.Command("axis Mouse X 90"); // turned to the right
@@ -307,7 +307,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11_MouseXTurnsThePlayerAndMouseYTiltsTheCamera()
+    public void MouseXTurnsThePlayerAndMouseYTiltsTheCamera()
     {
         Build();
         Example.Command("axis Mouse X 30");
@@ -327,7 +327,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J12_AClickPlaysTheClassOfTheObjectStraightAhead()
+    public void AClickPlaysTheClassOfTheObjectStraightAhead()
     {
         Loaded();
         Example.Command("click 960 540");
@@ -338,7 +338,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J12_NoSoundWhileTheClickedObjectsInfoIsOpen()
+    public void NoSoundWhileTheClickedObjectsInfoIsOpen()
     {
         Loaded();
         Example.Command("touch DetID101 LeftHand");
@@ -350,7 +350,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J13_PulseVibratesTheGivenHand()
+    public void PulseVibratesTheGivenHand()
     {
         Engine.Reset();
         haptics controller = new GameObject("Controller").AddComponent<haptics>();
@@ -360,7 +360,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J14_TheBranchBreathesBetweenNinetyAndAHundredPercentEveryTwoSeconds()
+    public void TheBranchBreathesBetweenNinetyAndAHundredPercentEveryTwoSeconds()
     {
         Engine.Reset();
         Transform branch = new GameObject("Branch").AddComponent<BranchAnimator>().transform;
